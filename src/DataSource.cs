@@ -29,24 +29,24 @@ public class DataSource : IDataSource
     
     public Task<TReturnType> Get<TReturnType, TDataSource>(IQuery<TReturnType, TDataSource> query)
     {
-        // The synchronous policy wraps only the creation of the Task. It sees exceptions thrown
-        // before the first await. Faults inside the returned task are never handled by the policy.
+        // The synchronous policy waits for the task, so it also sees faults inside it; Task.Run
+        // keeps that wait off the caller's thread.
         return _policy is not null
-            ? _policy.Execute(() => query.Get(source<TDataSource>()))
+            ? Task.Run(() => _policy.Execute(() => query.Get(source<TDataSource>()).GetAwaiter().GetResult()))
             : query.Get(source<TDataSource>());
     }
 
     public Task<TReturnType> Execute<TReturnType, TDataSource>(ICommand<TReturnType, TDataSource> command)
     {
         return _policy is not null
-            ? _policy.Execute(() => command.Execute(source<TDataSource>()))
+            ? Task.Run(() => _policy.Execute(() => command.Execute(source<TDataSource>()).GetAwaiter().GetResult()))
             : command.Execute(source<TDataSource>());
     }
 
     public Task Execute<TDataSource>(ICommand<TDataSource> command)
     {
         if(_policy is not null)
-            return _policy.Execute(() => command.Execute(source<TDataSource>()));
+            return Task.Run(() => _policy.Execute(() => command.Execute(source<TDataSource>()).GetAwaiter().GetResult()));
         else
             return command.Execute(source<TDataSource>());
     }

@@ -28,9 +28,11 @@ class ClearItems : ICommand<Shelf>
     }
 }
 
-class FailInsideTask : ICommand<Shelf>
+class FailInsideTask : IQuery<int, Shelf>, ICommand<int, Shelf>, ICommand<Shelf>
 {
-    public Task Execute(Shelf shelf) => Task.FromException(new InvalidOperationException());
+    public Task<int> Get(Shelf shelf) => Task.FromException<int>(new InvalidOperationException());
+    Task<int> ICommand<int, Shelf>.Execute(Shelf shelf) => Get(shelf);
+    public Task Execute(Shelf shelf) => Get(shelf);
 }
 
 public class DataSourceTests
@@ -77,8 +79,11 @@ public class DataSourceTests
         await Assert.ThrowsAsync<InvalidCastException>(() => wrongType.Get(new CountItems()));
 
         var calls = 0;
-        var task = new DataSource(_ => { calls++; return _shelf; }, _retry).Execute(new FailInsideTask());
-        await Assert.ThrowsAsync<InvalidOperationException>(() => task);
-        Assert.Equal(1, calls);
+        var retried = new DataSource(_ => { calls++; return _shelf; }, _retry);
+        var fail = new FailInsideTask();
+        await Assert.ThrowsAsync<InvalidOperationException>(() => retried.Get(fail));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => retried.Execute<int, Shelf>(fail));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => retried.Execute<Shelf>(fail));
+        Assert.Equal(6, calls);
     }
 }
